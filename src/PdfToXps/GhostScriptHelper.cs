@@ -42,6 +42,8 @@ namespace PdfToXps
                 RedirectStandardError = true
             };
             process.Start();
+            // Stdout is drained in the background, so its pipe never fills and blocks Ghostscript.
+            process.BeginOutputReadLine();
             StreamReader errorDataStreem = process.StandardError;
             // Stderr is read to the end before waiting, because waiting first could deadlock once
             // the pipe buffer fills.

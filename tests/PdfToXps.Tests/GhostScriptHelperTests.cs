@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PdfToXps.Tests
@@ -37,6 +39,25 @@ namespace PdfToXps.Tests
             var pages = Array.ConvertAll(Directory.GetFiles(output), Path.GetFileName);
             Array.Sort(pages);
             Assert.Equal(new[] { "out_1.png", "out_2.png" }, pages);
+        }
+
+        [Fact]
+        public void PdfToImages_Finishes_WhenGhostscriptFillsStdout()
+        {
+            // Every page draws a damaged stream; Ghostscript reports each on stdout, 84 KB in all,
+            // more than a pipe buffer holds.
+            var pdf = Path.Combine(dir, "damaged.pdf");
+            File.WriteAllText(pdf, "%PDF-1.4\n" +
+                "1 0 obj<</Type/Catalog/Pages 2 0 R>>endobj\n" +
+                "2 0 obj<</Type/Pages/Kids[" + string.Concat(Enumerable.Repeat("3 0 R ", 1000)) + "]/Count 1000/MediaBox[0 0 1 1]>>endobj\n" +
+                "3 0 obj<</Type/Page/Parent 2 0 R/Contents 4 0 R>>endobj\n" +
+                "4 0 obj<</Length 5/Filter/FlateDecode>>stream\ngarbage\nendstream endobj\n" +
+                "trailer<</Root 1 0 R>>\n");
+
+            var conversion = Task.Run(() => GhostScriptHelper.PdfToImages(pdf, dir));
+
+            Assert.True(conversion.Wait(TimeSpan.FromMinutes(1)));
+            Assert.Equal(1000, Directory.GetFiles(dir, "out_*.png").Length);
         }
 
         [Fact]
