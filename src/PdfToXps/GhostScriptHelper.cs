@@ -50,6 +50,7 @@ namespace PdfToXps
             string error = errorDataStreem.ReadToEnd();
             process.WaitForExit();
             var exitCode = process.ExitCode;
+            process.Dispose();
             if (exitCode != 0)
             {
                 // A nonzero exit code is turned into an exception carrying Ghostscript's error
