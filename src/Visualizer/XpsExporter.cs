@@ -33,6 +33,7 @@ namespace Visualizer
         {
             XpsDocumentWriter writer = XpsDocument.CreateXpsDocumentWriter(xpsDocument);
             SerializerWriterCollator collator = writer.CreateVisualsCollator();
+            collator.BeginBatchWrite();
 
             foreach (string imagePath in imagesPath)
             {
