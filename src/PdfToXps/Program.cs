@@ -72,13 +72,13 @@ namespace PdfToXps
                 xpsExporter.CreateXpsDocumentFromImages(imagesPath, xpsFilename, useImageResolution: true);
 
                 tmpDir = Path.GetFullPath(tmpDir);
-                // The temp folder is removed only on success; if conversion throws, the rendered
-                // images are left behind.
                 Directory.Delete(tmpDir, true);
             }
             catch (Exception exception)
             {
                 Console.WriteLine(exception.Message);
+                // If conversion throws, the rendered images are removed too.
+                Directory.Delete(tmpDir, true);
                 return -1;
             }
 
