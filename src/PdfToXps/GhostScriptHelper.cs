@@ -44,10 +44,9 @@ namespace PdfToXps
             process.Start();
             // Stdout is drained in the background, so its pipe never fills and blocks Ghostscript.
             process.BeginOutputReadLine();
-            StreamReader errorDataStreem = process.StandardError;
             // Stderr is read to the end before waiting, because waiting first could deadlock once
             // the pipe buffer fills.
-            string error = errorDataStreem.ReadToEnd();
+            string error = process.StandardError.ReadToEnd();
             process.WaitForExit();
             var exitCode = process.ExitCode;
             process.Dispose();
