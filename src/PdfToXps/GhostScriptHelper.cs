@@ -18,8 +18,7 @@ namespace PdfToXps
                 }
                 // The extension is omitted; Process.Start resolves gswin32c to the executable
                 // placed next to this assembly.
-                var result = Path.Combine(directory, "gswin32c");
-                return result;                
+                return Path.Combine(directory, "gswin32c");
             }
         }
 
