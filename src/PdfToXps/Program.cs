@@ -72,14 +72,16 @@ namespace PdfToXps
                 xpsExporter.CreateXpsDocumentFromImages(imagesPath, xpsFilename, useImageResolution: true);
 
                 tmpDir = Path.GetFullPath(tmpDir);
-                Directory.Delete(tmpDir, true);
             }
             catch (Exception exception)
             {
                 Console.WriteLine(exception.Message);
-                // If conversion throws, the rendered images are removed too.
-                Directory.Delete(tmpDir, true);
                 return -1;
+            }
+            finally
+            {
+                // The rendered images are removed whether or not the conversion succeeds.
+                Directory.Delete(tmpDir, true);
             }
 
             return 0;
